@@ -1,4 +1,3 @@
-using EModelInterop;
 using System;
 using System.Collections.Generic;
 using System.Windows;

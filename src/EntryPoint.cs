@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Windows.Interop;
 using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
-using eDrawings3D;
 
 namespace edLib
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Collections.ObjectModel;
 using IEdw;
-using edw;
-using eDrawings.Interface;
 
 namespace edLib
 {

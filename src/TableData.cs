@@ -65,7 +65,7 @@ namespace edLib
 
         if (edwTblMgr.HasTables == true)
         {
-          Array tables = edwTblMgr.Tables;
+          List<IEdw_Table> tables = edwTblMgr.Tables;
           TableNode tableNode = new TableNode(edwTblMgr, components);
           tableNode.PropertyChanged += tableNode_PropertyChanged;
           RootNodes.Add(tableNode);

@@ -1,6 +1,5 @@
 using _3DExp;
 using eDrawings3DExperience;
-using EModelInterop;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

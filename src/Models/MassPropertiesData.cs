@@ -3,7 +3,6 @@ using System.Linq;
 using GalaSoft.MvvmLight;
 using System.Windows.Documents;
 using System.Windows;
-using eDrawings.Interop.EModelViewControl;
 using IEdw;
 
 namespace edLib.Models

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using eDrawings.Interop.EModelViewControl;
 using GalaSoft.MvvmLight;
 using IEdw;
 

@@ -2,8 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using edLib.Commands;
-using edLib.Modules;
 using edLib.ViewModels;
 using edLib.Views;
 using E_NET;

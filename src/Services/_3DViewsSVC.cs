@@ -9,8 +9,6 @@ using Microsoft.Win32;
 using edLib.Models;
 using edLib.ViewModels;
 using edLib.Views;
-using eLicensing;
-using eLicensingUtils;
 
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
