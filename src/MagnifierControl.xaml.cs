@@ -202,13 +202,16 @@ namespace edLib
             theDoc.GetMagnifierMgr().SetMagnifierBackgroundMode(2);
         }
         /// <summary>
-        /// The first click sends 1 and sets lightEnabled. Every later click sends 0, because the
-        /// flag is never cleared here.
+        /// Toggles the light: a click sends 1 and sets lightEnabled, the next sends 0 and clears
+        /// it.
         /// </summary>
         private void Light_Click(object sender, RoutedEventArgs e)
         {
             if (lightEnabled == true)
+            {
                 theDoc.GetMagnifierMgr().InsertLight(0);
+                lightEnabled = false;
+            }
             else
             {
                 theDoc.GetMagnifierMgr().InsertLight(1);

@@ -140,7 +140,7 @@ namespace edLib
                 {
                     // get the dashboard url, later, if user logs in by clicking on 3deverdashboard icon.
                     appsInfoNode = appsInfoNode.FirstChild;
-                    while (appsInfoNode.Name != "launchInfos" && appsInfoNode != null)
+                    while (appsInfoNode != null && appsInfoNode.Name != "launchInfos")
                     {
                         appsInfoNode = appsInfoNode.NextSibling;
                     }
@@ -1139,8 +1139,8 @@ namespace edLib
                 string lFile = Path.GetFileNameWithoutExtension(lFullPathFileName);
                 Guid lGuid = Guid.NewGuid();
                 // The GUID is appended to the file name to make it unique. For example, "part" +
-                // GUID + ".eprt". The directory is joined without a separator.
-                lFullPathFileName = lDir + lFile + lGuid.ToString() + lExt;
+                // GUID + ".eprt", in the same directory.
+                lFullPathFileName = Path.Combine(lDir, lFile + lGuid.ToString() + lExt);
                 lSimpleFileName = lFile + lGuid.ToString() + lExt;
             }
 
