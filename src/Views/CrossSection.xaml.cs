@@ -22,10 +22,13 @@ namespace edLib.Views
         }
 
         /// <summary>
-        /// Wired from the XAML visibility event; left empty, so visibility changes do nothing here.
+        /// Wired to gCrossSection's IsVisibleChanged: runs the view model's command with the grid,
+        /// so the buttons show the section state again when the panel is shown. The event passes a
+        /// DependencyPropertyChangedEventArgs, which an EventToCommand trigger cannot take.
         /// </summary>
         private void Grid_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            CrossSectionVM.gCrossSection_IsVisibleChanged.Execute(sender);
         }
     }
 }

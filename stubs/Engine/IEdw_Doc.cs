@@ -78,6 +78,11 @@ namespace IEdw
         /// </summary>
         public List<IEdw_Attachment> Attachments { get; } = new List<IEdw_Attachment>();
 
+        /// <summary>
+        /// The document's custom properties, by name.
+        /// </summary>
+        public Dictionary<string, string> CustomProperties { get; } = new Dictionary<string, string>();
+
         public bool isPart { get; }
 
         public bool isAssembly { get; }
@@ -302,6 +307,11 @@ namespace IEdw
         }
 
         public string Name { get; }
+
+        /// <summary>
+        /// The properties that belong to this configuration, by name.
+        /// </summary>
+        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
 
         /// <summary>
         /// True when the document holds a 3D view of this configuration: an entry "3dvw_..." whose
