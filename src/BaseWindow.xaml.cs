@@ -224,6 +224,7 @@ namespace edLib
                 // No document is shown: the toolbar and the heads-up bar wait for the next one.
                 DocProps.filename = "";
                 DocProps.fileext = "";
+                HasExplodes = BtbControl.explodes.SwitchConfig();
                 BtbControl.IsEnabled = false;
                 HudControl.IsEnabled = false;
             }

@@ -66,6 +66,7 @@ namespace edLib.Views
             var switchConfigMsg = new SwitchConfigMsg();
             Messenger.Default.Send(switchConfigMsg, panels.massproperties);
             Messenger.Default.Send(switchConfigMsg, panels.modelbreakviews);
+            Messenger.Default.Send(switchConfigMsg, panels.fileproperties);
             window.DocProps.HasMBVs = switchConfigMsg.HasMBVs;
             window.HasExplodes = panels.explodes.SwitchConfig();
             Messenger.Default.Send(new ResetAnnotationsOnConfigSwitchMsg(), panels.annotations);

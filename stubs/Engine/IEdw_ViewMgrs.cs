@@ -153,6 +153,11 @@ namespace IEdw
 
         public event AnimationStartDelegate OnAnimationStarted;
 
+        /// <summary>
+        /// The names of the document's animations.
+        /// </summary>
+        public List<string> Animations { get; } = new List<string>();
+
         public string ActiveAnimationName { get; set; }
 
         public float Speed { get; set; } = 1.0f;
@@ -308,6 +313,19 @@ namespace IEdw
         public double GetHoopsSliderRatio()
         {
             return SliderRatio;
+        }
+
+        /// <summary>
+        /// The explode applied to the model; null when none is.
+        /// </summary>
+        public string ActiveExplode { get; private set; }
+
+        /// <summary>
+        /// Applies the named explode; null or an unknown name collapses the model.
+        /// </summary>
+        public void ShowExplode(string name)
+        {
+            ActiveExplode = Explodes.Contains(name) ? name : null;
         }
     }
 
