@@ -455,7 +455,9 @@ namespace edLib
                                 // saved back.
                                 mOfh.MarkFileAsDownloaded(lFullFileName, lTransactionSWFileInfo);
                                 lWindow.Hide();
-                                SceneMain.OpenFileInNewTab(SceneMain.SceneCollection[0].GetMainWindow, lFullFileName, true, false, -1, true, 0);
+                                // With no document open there is no scene to take the window
+                                // from, so the newest main window is used.
+                                SceneMain.OpenFileInNewTab(SceneMain.SceneCollection.Count > 0 ? SceneMain.SceneCollection[0].GetMainWindow : BaseWindow.mainWindowCollection[BaseWindow.mainWindowCollection.Count - 1], lFullFileName, true, false, -1, true, 0);
                             }
                             else
                             {
@@ -752,14 +754,19 @@ namespace edLib
                 case id.eLogoffEvent:
                     {
                         // mBusy is cleared so that Close inside Hide3DexpWindow is not cancelled.
-                        // It is set again afterwards so the pending logout reply is tracked.
+                        // Closing clears mMgr and unhooks the window, so the manager is kept for
+                        // the logout, and the logout reply, which can no longer arrive, is done
+                        // here.
+                        ConnectMgr lMgr = mMgr;
                         lWindow.mBusy = false;
                         lWindow.Hide3DexpWindow();
                         // The offline index is written out before logout starts, while mOfh still
                         // refers to this session's data.
                         mOfh.WriteToXML();
-                        lWindow.mBusy = true;
-                        mMgr.LogOut();
+                        lMgr.LogOut();
+                        mLoggedIn = false;
+                        BaseWindow.ToggleAll3DExpMenuStateCallback(false);
+                        CleanUpCacheDirectory();
                         break;
                     }
 
