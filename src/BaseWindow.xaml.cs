@@ -125,10 +125,15 @@ namespace edLib
             BtbControl.IsEnabled = true;
             HudControl.IsEnabled = true;
             SetDocumentContext(scene);
+            // A new document has no break view applied.
+            DocProps.IsMBVSelected = false;
             var setDocumentMsg = new SetDocumentMsg();
             SendToPanels(setDocumentMsg);
             SendToPanels(new SetDocumentAndViewMsg());
+            BtbControl.tAttachments.IsEnabled = setDocumentMsg.HasAttachments;
             ShowPanelAnswers(setDocumentMsg.HasAttachments, setDocumentMsg.HasAnnotations, setDocumentMsg.HasMBVs);
+            if (IsRenderSystem)
+                BtbControl.ResetVR();
             if (!selectTab && previous != null && previous.LoadSuccess)
                 MainTabControl.SelectedItem = previous;
 
@@ -171,17 +176,18 @@ namespace edLib
 
         /// <summary>
         /// Reads back what the panels reported for the active document into DocProps and the
-        /// toggles.
+        /// toggles. The attachments panel enables its toggle itself when it knows the document,
+        /// so the answer here only disables it.
         /// </summary>
         private void ShowPanelAnswers(bool hasAttachments, bool hasAnnotations, bool hasMBVs)
         {
-            BtbControl.tAttachments.IsEnabled = hasAttachments;
             if (!hasAttachments)
-                BtbControl.tAttachments.IsChecked = false;
+                BtbControl.tAttachments.IsEnabled = false;
             DocProps.HasAnnotations = hasAnnotations;
             DocProps.HasMBVs = hasMBVs;
             DocProps.HasNoSection = DocumentContext.Doc.HasNoSection;
             BtbControl.tSection.IsEnabled = !DocProps.HasNoSection && !DocProps.IsMBVSelected;
+            HudControl.namedviews.NamedViewsList.IsHitTestVisible = !DocProps.IsMBVSelected;
             var measureSVC = BtbControl.measure.MeasureVM.MeasureSVC;
             DocProps.measure_enabled = !DocProps.IsMBVSelected && measureSVC.MeasureMgr_Doc != null && measureSVC.MeasureMgr_Doc.Allowed
                 && measureSVC.MeasureMgr_View != null && measureSVC.MeasureMgr_View.Allowed;
@@ -214,12 +220,18 @@ namespace edLib
             ScenesPerMainWindow.Remove(scene);
             SceneMain.SceneCollection.Remove(scene);
             int index = MainTabControl.Items.IndexOf(scene);
+            // Removing the selected tab selects another; the panels are switched to it below.
             mChangingTabs = true;
             MainTabControl.Items.Remove(scene);
-            mChangingTabs = false;
             if (MainTabControl.SelectedItem == null && MainTabControl.Items.Count > 0)
                 MainTabControl.SelectedIndex = Math.Max(0, index - 1);
-            if (ActiveScene == null || !ActiveScene.LoadSuccess)
+            mChangingTabs = false;
+            if (ActiveScene != null && ActiveScene.LoadSuccess)
+            {
+                if (scene.LoadSuccess)
+                    SwitchToScene(ActiveScene);
+            }
+            else
             {
                 // No document is shown: the toolbar and the heads-up bar wait for the next one.
                 DocProps.filename = "";
@@ -257,6 +269,14 @@ namespace edLib
             foreach (SceneMain scene in ScenesPerMainWindow.ToList())
                 CloseScene(scene);
             SendToPanels(new UnregisterMsg());
+        }
+
+        /// <summary>
+        /// The program ends with its last main window, even while the cloud window is open.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
             mainWindowCollection.Remove(this);
             if (mainWindowCollection.Count == 0)
                 Application.Current.Shutdown();
@@ -332,8 +352,6 @@ namespace edLib
             ActiveScene.SetTitle(Path.GetFileName(dialog.FileName));
             DocProps.filename = Path.GetFileNameWithoutExtension(dialog.FileName);
             DocProps.fileext = Path.GetExtension(dialog.FileName);
-            foreach (BaseWindow window in mainWindowCollection)
-                window.UpdateRecentDocs();
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)

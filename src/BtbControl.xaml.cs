@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace edLib
 {
@@ -13,6 +14,9 @@ namespace edLib
         public BtbControl()
         {
             InitializeComponent();
+            // A panel that has nothing for the document hides with its toggle's being disabled.
+            foreach (ToggleButton toggle in Toggles.Children)
+                toggle.IsEnabledChanged += (sender, e) => { if (!(bool)e.NewValue) ((ToggleButton)sender).IsChecked = false; };
         }
 
         /// <summary>

@@ -20,8 +20,18 @@ namespace edLib
 
         private void ShowComponents(IEdw_Doc doc)
         {
-            Tree_Tables.DataContext = doc == null ? null : new TableData(doc, this);
-            Tree_Welds.DataContext = doc == null ? null : new WeldBeadData(doc, this);
+            TableData tableData = doc == null ? null : new TableData(doc, this);
+            WeldBeadData weldBeadData = doc == null ? null : new WeldBeadData(doc, this);
+            Tree_Tables.DataContext = tableData;
+            Tree_Welds.DataContext = weldBeadData;
+            // A node without children shows no expander, so the roots are expanded here, which
+            // loads their children. In render mode the weld data has no nodes.
+            if (tableData != null)
+                foreach (TableNode node in tableData.RootNodes)
+                    node.IsExpanded = true;
+            if (weldBeadData?.RootNodes != null)
+                foreach (WeldBeadNode node in weldBeadData.RootNodes)
+                    node.IsExpanded = true;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using edLib.Models;
 
 namespace edLib
 {
@@ -32,6 +33,8 @@ namespace edLib
             window.Doc.Get3DViewsMgr().Set3dView(int.Parse((string)((RadioButton)sender).Tag));
             if (window.IsViewPanelInUse)
             {
+                if (namedviews.NamedViewsList.SelectedItem is NamedViewNode namedView)
+                    namedView.Active = false;
                 namedviews.NamedViewsList.SelectedIndex = -1;
                 window.IsViewPanelInUse = false;
             }

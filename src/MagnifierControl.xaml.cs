@@ -21,6 +21,9 @@ namespace edLib
         }
         public void SetDoc(IEdw.IEdw_Doc Doc)
         {
+            // Called for each document shown, so the previous one's handler goes first.
+            if (theDoc != null)
+                theDoc.GetMagnifierMgr().OnHoopsMagnifierPosChanged -= this.HoopsMagnifierPosChangedEvent;
             theDoc = Doc;
             System.Windows.Point mousePos = Mouse.GetPosition(grid_1);
             System.Windows.Point hostPos = Mouse.GetPosition(null);
@@ -211,6 +214,7 @@ namespace edLib
             {
                 theDoc.GetMagnifierMgr().InsertLight(0);
                 lightEnabled = false;
+                Light.IsChecked = false;
             }
             else
             {

@@ -16,7 +16,6 @@ namespace edLib.ViewModels
         private AnimationData mAnimationData;
         private int mList_Animations_SelectedIndex = -1;
         private AnimationNode mList_Animations_SelectedItem;
-        private bool mIsPlaying;
         private RelayCommand mStepBackOrReset_Clicked;
         private RelayCommand mPlay_Clicked;
         private RelayCommand mPause_Clicked;
@@ -48,10 +47,18 @@ namespace edLib.ViewModels
             set { Set(() => List_Animations_SelectedItem, ref mList_Animations_SelectedItem, value); }
         }
 
+        /// <summary>
+        /// The playing state of the document's list, which the play buttons set too.
+        /// </summary>
         public bool IsPlaying
         {
-            get { return mIsPlaying; }
-            set { Set(() => IsPlaying, ref mIsPlaying, value); }
+            get { return AnimationData != null && AnimationData.IsPlaying; }
+            set
+            {
+                if (AnimationData != null)
+                    AnimationData.IsPlaying = value;
+                RaisePropertyChanged(() => IsPlaying);
+            }
         }
 
         public RelayCommand StepBackOrReset_Clicked

@@ -68,9 +68,13 @@ namespace edLib.Views
             Messenger.Default.Send(switchConfigMsg, panels.modelbreakviews);
             Messenger.Default.Send(switchConfigMsg, panels.fileproperties);
             window.DocProps.HasMBVs = switchConfigMsg.HasMBVs;
+            window.HudControl.namedviews.NamedViewsList.IsHitTestVisible = !window.DocProps.IsMBVSelected;
             window.HasExplodes = panels.explodes.SwitchConfig();
             Messenger.Default.Send(new ResetAnnotationsOnConfigSwitchMsg(), panels.annotations);
             Messenger.Default.Send(new _3DViewHas3DViewDataInActiveConfigMsg { Doc = theDoc, Has3dViews = configMgr.ActiveConfig.Has3dViews }, panels._3dviews);
+            // The first call only clears a 3D view that was applied; with none selected the
+            // list is rebuilt for the new configuration.
+            panels._3dviews._3DViewsVM._3DViewsSVC.Reset3dViews();
             panels._3dviews._3DViewsVM._3DViewsSVC.Reset3dViews();
         }
     }
