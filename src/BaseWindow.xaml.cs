@@ -169,9 +169,17 @@ namespace edLib
             DocumentContext.View = scene.View;
             EdwApp.ActivateDocument(scene.Doc);
             scene.Host.setAsActiveHwndHost();
-            DocProps.filename = Path.GetFileNameWithoutExtension(scene.Doc.FilenameAndPath());
-            DocProps.fileext = Path.GetExtension(scene.Doc.FilenameAndPath());
+            ShowFileName(scene.Doc.FilenameAndPath());
             DocProps.is_drawing = !scene.Doc.isPart && !scene.Doc.isAssembly;
+        }
+
+        /// <summary>
+        /// The window title is the active document's file name.
+        /// </summary>
+        private void ShowFileName(string path)
+        {
+            DocProps.filename = Path.GetFileNameWithoutExtension(path);
+            DocProps.fileext = Path.GetExtension(path);
         }
 
         /// <summary>
@@ -234,8 +242,7 @@ namespace edLib
             else
             {
                 // No document is shown: the toolbar and the heads-up bar wait for the next one.
-                DocProps.filename = "";
-                DocProps.fileext = "";
+                ShowFileName("");
                 HasExplodes = BtbControl.explodes.SwitchConfig();
                 BtbControl.IsEnabled = false;
                 HudControl.IsEnabled = false;
@@ -350,8 +357,7 @@ namespace edLib
                 return;
             COMCallbackManager.SaveAs(dialog.FileName);
             ActiveScene.SetTitle(Path.GetFileName(dialog.FileName));
-            DocProps.filename = Path.GetFileNameWithoutExtension(dialog.FileName);
-            DocProps.fileext = Path.GetExtension(dialog.FileName);
+            ShowFileName(dialog.FileName);
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)
