@@ -132,8 +132,6 @@ namespace edLib
             SendToPanels(new SetDocumentAndViewMsg());
             BtbControl.tAttachments.IsEnabled = setDocumentMsg.HasAttachments;
             ShowPanelAnswers(setDocumentMsg.HasAttachments, setDocumentMsg.HasAnnotations, setDocumentMsg.HasMBVs);
-            if (IsRenderSystem)
-                BtbControl.ResetVR();
             if (!selectTab && previous != null && previous.LoadSuccess)
                 MainTabControl.SelectedItem = previous;
 
