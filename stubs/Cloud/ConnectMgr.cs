@@ -1,4 +1,4 @@
-// Stand-in for the PLM client library (the server cannot be had here): the connection, to a folder of documents; sign-in is a plain stand-in.
+// Stand-in for the PLM client library (the server cannot be had here): the connection, to a folder of documents; sign-in is a plain stand-in, its cookies kept by the folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,7 +79,8 @@ namespace eDrawings3DExperience
         }
 
         /// <summary>
-        /// Any non-empty user name signs in (the password is not checked) and gets a new cookie.
+        /// Any non-empty user name signs in (the password is not checked) and gets a new cookie,
+        /// which the store keeps until log off.
         /// </summary>
         public void Connect(string user, string password, string serverUrl, string tenant, string space, string casServer, bool flag)
         {
@@ -88,14 +89,18 @@ namespace eDrawings3DExperience
             {
                 User = user;
                 Cookie = Guid.NewGuid().ToString();
+                mStore.KeepCookie(Cookie, true);
             }
 
             Post(USER_LOGIN, lOk);
         }
 
+        /// <summary>
+        /// Signs in only with a cookie the store issued and has not dropped at log off.
+        /// </summary>
         public bool LoginWithCASCookie_Block(string cookie, string space, string serverUrl, string casServer)
         {
-            if (string.IsNullOrEmpty(cookie))
+            if (!mStore.HasCookie(cookie))
             {
                 return false;
             }
@@ -110,8 +115,12 @@ namespace eDrawings3DExperience
             Post(USER_LOGOUT, true);
         }
 
+        /// <summary>
+        /// Drops the session's cookie from the store, so no later cookie login can use it.
+        /// </summary>
         public void Logout_Block()
         {
+            mStore.KeepCookie(Cookie, false);
             User = "";
             Cookie = "";
         }
@@ -159,17 +168,21 @@ namespace eDrawings3DExperience
             Post(DOWNLOAD_FILE, lOk);
         }
 
+        /// <summary>
+        /// Sets _FILEEXISTS, and _LockedBy and _ERROR from the document's record.
+        /// </summary>
         public SWFileInfoWrapper IsFileInDB_Block(SWFileInfoWrapper info)
         {
-            bool lExists = mStore.Exists(info, out string lLockedBy);
+            bool lExists = mStore.Exists(info, out SWFileInfoWrapper lRecord);
             info.SetProperty("_FILEEXISTS", lExists ? "true" : "false");
-            info.SetProperty("_LockedBy", lLockedBy);
+            info.SetProperty("_LockedBy", lRecord.GetProperty("_LockedBy"));
+            info.SetProperty("_ERROR", lRecord.GetProperty("_ERROR"));
             return info;
         }
 
         /// <summary>
         /// Copies dirname\title and its ViewableOf children into the space folder (collabspace,
-        /// else the default space).
+        /// else the space holding the title, else the first space).
         /// </summary>
         public bool CheckIn_Block(SWFileInfoWrapper info)
         {

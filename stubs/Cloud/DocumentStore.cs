@@ -1,4 +1,4 @@
-// Stand-in for the PLM client library (the server cannot be had here): the server's documents, kept as files in a folder.
+// Stand-in for the PLM client library (the server cannot be had here): the server's documents, kept as files in a folder, and the sign-in cookies it issued.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,8 +10,10 @@ namespace eDrawings3DExperience
     /// <summary>
     /// One sub-folder of the root per collaborative space, holding the documents under their
     /// titles and beside each its preview IMAGE_(title with extension .jpg). records.xml in the
-    /// root keeps, by oid, what the last check-in said of a document (name, type, revision) and
-    /// who holds its lock (_LockedBy, empty by default). A document's oid is space/title.
+    /// root keeps, by oid, what the last check-in said of a document (name, type, revision), who
+    /// holds its lock (_LockedBy, empty by default) and whether it is in error (_ERROR "true").
+    /// A document's oid is space/title. cookies.txt in the root keeps the cookies issued and not
+    /// yet dropped, one a line.
     /// </summary>
     internal class DocumentStore
     {
@@ -19,11 +21,13 @@ namespace eDrawings3DExperience
         private const string PreviewPrefix = "IMAGE_";
         private readonly string mRoot;
         private readonly string mRecordsFile;
+        private readonly string mCookiesFile;
 
         public DocumentStore(string root)
         {
             mRoot = root;
             mRecordsFile = Path.Combine(root, "records.xml");
+            mCookiesFile = Path.Combine(root, "cookies.txt");
             Directory.CreateDirectory(root);
             if (Spaces().Length == 0)
             {
@@ -88,8 +92,9 @@ namespace eDrawings3DExperience
 
         /// <summary>
         /// Checks in dirname\title and its ViewableOf children into the wrapper's space (collabspace,
-        /// else the default), records its name, type and revision, and describes the stored
-        /// document. A child whose file is missing is left out; a missing document throws.
+        /// else the space holding its title, else the first), records its name, type and revision
+        /// (keeping its _LockedBy and _ERROR), and describes the stored document. A child whose
+        /// file is missing is left out; a missing document throws.
         /// </summary>
         public SWFileInfoWrapper Store(SWFileInfoWrapper info)
         {
@@ -114,23 +119,42 @@ namespace eDrawings3DExperience
             lRecord.SetProperty("name", info.GetProperty("name"));
             lRecord.SetProperty("type", info.GetProperty("type"));
             lRecord.SetProperty("revision", info.GetProperty("revision"));
-            lRecord.SetProperty("_LockedBy", lRecords.TryGetValue(lOid, out SWFileInfoWrapper lOld) ? lOld.GetProperty("_LockedBy") : "");
+            lRecords.TryGetValue(lOid, out SWFileInfoWrapper lOld);
+            lRecord.SetProperty("_LockedBy", lOld?.GetProperty("_LockedBy"));
+            lRecord.SetProperty("_ERROR", lOld?.GetProperty("_ERROR"));
             lRecords[lOid] = lRecord;
             SWFileInfoWrapper.WriteAll(mRecordsFile, lRecords);
             return Describe(lSpace, lTitle, lRecords);
         }
 
         /// <summary>
-        /// Whether the wrapper's space (collabspace, else the default) holds its title, and who
-        /// holds that document's lock.
+        /// Whether the wrapper's space (collabspace, else the space holding its title) holds its
+        /// title, and that document's record (empty when it has none).
         /// </summary>
-        public bool Exists(SWFileInfoWrapper info, out string lockedBy)
+        public bool Exists(SWFileInfoWrapper info, out SWFileInfoWrapper record)
         {
             string lSpace = SpaceOf(info);
             string lTitle = Path.GetFileName(info.GetProperty("title"));
-            SWFileInfoWrapper.ReadAll(mRecordsFile).TryGetValue(OidOf(lSpace, lTitle), out SWFileInfoWrapper lRecord);
-            lockedBy = lRecord?.GetProperty("_LockedBy") ?? "";
+            SWFileInfoWrapper.ReadAll(mRecordsFile).TryGetValue(OidOf(lSpace, lTitle), out record);
+            record = record ?? new SWFileInfoWrapper();
             return File.Exists(Path.Combine(mRoot, lSpace, lTitle));
+        }
+
+        /// <summary>
+        /// Whether the store issued this cookie and has not dropped it since.
+        /// </summary>
+        public bool HasCookie(string cookie)
+        {
+            return File.Exists(mCookiesFile) && File.ReadAllLines(mCookiesFile).Contains(cookie);
+        }
+
+        /// <summary>
+        /// Keeps the cookie as issued, or drops it.
+        /// </summary>
+        public void KeepCookie(string cookie, bool keep)
+        {
+            IEnumerable<string> lOthers = (File.Exists(mCookiesFile) ? File.ReadAllLines(mCookiesFile) : new string[0]).Where(c => c != cookie);
+            File.WriteAllLines(mCookiesFile, keep ? lOthers.Append(cookie) : lOthers);
         }
 
         /// <summary>
@@ -172,6 +196,8 @@ namespace eDrawings3DExperience
             return lSlash <= 0 ? "" : FileOf(oid.Substring(0, lSlash + 1) + PreviewPrefix + Path.ChangeExtension(oid.Substring(lSlash + 1), ".jpg"));
         }
 
+        // The wrapper's collabspace, else the first space holding its title, else (a new
+        // document) the first space.
         private string SpaceOf(SWFileInfoWrapper info)
         {
             string lSpace = info.GetProperty("collabspace");
@@ -180,8 +206,9 @@ namespace eDrawings3DExperience
                 return Path.GetFileName(lSpace);
             }
 
+            string lTitle = Path.GetFileName(info.GetProperty("title"));
             string[] lSpaces = Spaces();
-            return lSpaces.Length > 0 ? lSpaces[0] : DefaultSpace;
+            return lSpaces.FirstOrDefault(s => File.Exists(Path.Combine(mRoot, s, lTitle))) ?? (lSpaces.Length > 0 ? lSpaces[0] : DefaultSpace);
         }
 
         private static string OidOf(string space, string title)
