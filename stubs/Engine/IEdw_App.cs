@@ -121,7 +121,7 @@ namespace IEdw
             }
         }
 
-        private static byte[] ReadBytes(string path)
+        internal static byte[] ReadBytes(string path)
         {
             try
             {

@@ -1,20 +1,26 @@
-// Stand-in for the viewer engine (a CAD renderer that cannot be had here): a document opened from a file; it renders nothing and keeps the lists the program reads, which a test may fill.
+// Stand-in for the viewer engine (a CAD renderer that cannot be had here): a document opened from a file; it renders nothing and keeps the lists the program reads, filled from the file's "kind=value" lines (or by a test).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 
 namespace IEdw
 {
+    /// <summary>
+    /// The file is read as text lines "kind=value" in file order (see ReadItems); lines of any
+    /// other form, such as a binary CAD file's, are skipped.
+    /// </summary>
     public class IEdw_Doc
     {
         private static int sLastID;
 
         private string mFileName;
-        private readonly byte[] mBytes;
+        private byte[] mBytes;
         private readonly bool mReadOnly;
         private readonly IEdw_Doc mParent;
         private readonly IEdw_3DViewsMgr m3DViewsMgr;
@@ -52,9 +58,143 @@ namespace IEdw
             isAssembly = extension.Contains("asm");
             isPart = !isAssembly && !extension.Contains("drw");
 
+            // A drawing has no section to show.
+            HasNoSection = !isPart && !isAssembly;
+
             m3DViewsMgr = new IEdw_3DViewsMgr(this);
-            mConfigMgr = new IEdw_ConfigMgr(this);
+            mConfigMgr = new IEdw_ConfigMgr(this, Items().Where(i => i.Kind == "configuration").Select(i => i.Value));
             mMassProperties = new IEdw_MassProperties(this);
+            ReadItems();
+        }
+
+        /// <summary>
+        /// The file's lines "kind=value", with their index among the file's lines.
+        /// </summary>
+        private IEnumerable<(int Line, string Kind, string Value)> Items()
+        {
+            string[] lines = Lines();
+            for (int line = 0; line < lines.Length; line++)
+            {
+                string text = lines[line].Trim().TrimStart('\uFEFF');
+                int equals = text.IndexOf('=');
+                if (equals > 0)
+                    yield return (line, text.Substring(0, equals), text.Substring(equals + 1));
+            }
+        }
+
+        private string[] Lines()
+        {
+            return Encoding.UTF8.GetString(mBytes).Split('\n');
+        }
+
+        /// <summary>
+        /// Fills the lists from the file's items; configurations are read by the manager. Paths
+        /// are relative to the document's folder, numbers invariant, in kilograms and metres.
+        /// </summary>
+        private void ReadItems()
+        {
+            string folder = Path.GetDirectoryName(mFileName) ?? "";
+            foreach ((int line, string kind, string value) in Items())
+            {
+                switch (kind)
+                {
+                    case "view":
+                        m3DViewsMgr.Views.Add(value);
+                        break;
+                    case "breakview":
+                        mMBVMgr.MBVs.Add(value);
+                        break;
+                    case "explode":
+                        mExplodeMgr.Explodes.Add(value);
+                        break;
+                    case "animation":
+                        mAnimationMgr.Animations.Add(value);
+                        break;
+                    case "annotationview":
+                        mAnnotationMgr.Views.Add(mAnnotationMgr.Views.Count, new Dictionary<string, bool> { { "anvw_" + value, false } });
+                        break;
+                    case "property":
+                        if (Split(value, '=', out string name, out string text))
+                            CustomProperties[name] = text;
+                        break;
+                    case "configproperty":
+                        IEdw_Config config = Split(value, ':', out string configName, out string property)
+                            ? mConfigMgr.Configs.Find(c => c.Name == configName) : null;
+                        if (config != null && Split(property, '=', out name, out text))
+                            config.Properties[name] = text;
+                        break;
+                    case "table":
+                        mTableMgr.Tables.Add(new IEdw_Table { ID = mTableMgr.Tables.Count, Name = value });
+                        break;
+                    case "weldbead":
+                        mWeldBeadMgr.Welds.Add(new IEdw_WeldBead { ID = mWeldBeadMgr.Welds.Count, Name = value });
+                        break;
+                    case "mass":
+                        mMassProperties.Mass = Number(value);
+                        break;
+                    case "volume":
+                        mMassProperties.Volume = Number(value);
+                        break;
+                    case "surfacearea":
+                        mMassProperties.SurfaceArea = Number(value);
+                        break;
+                    case "centerofmass":
+                        string[] xyz = value.Split(',');
+                        if (xyz.Length == 3)
+                        {
+                            mMassProperties.CenterOfMassX = Number(xyz[0]);
+                            mMassProperties.CenterOfMassY = Number(xyz[1]);
+                            mMassProperties.CenterOfMassZ = Number(xyz[2]);
+                        }
+                        break;
+                    case "attachment":
+                        byte[] bytes = IEdw_App.ReadBytes(Path.Combine(folder, value));
+                        if (bytes != null)
+                            Attachments.Add(new IEdw_Attachment { Name = Path.GetFileName(value), Type = AttachmentTypeOf(value), Bytes = bytes, Line = line });
+                        break;
+                    case "sky":
+                        mSceneInfo.Skies.Add(Path.Combine(folder, value));
+                        break;
+                    case "floor":
+                        mSceneInfo.Floors.Add(Path.Combine(folder, value));
+                        break;
+                    case "node":
+                        SceneNodes.Add(new IEdw_NSnode { NodeID = SceneNodes.Count + 1, Name = value });
+                        break;
+                }
+            }
+        }
+
+        private static bool Split(string text, char at, out string left, out string right)
+        {
+            int index = text.IndexOf(at);
+            left = index > 0 ? text.Substring(0, index) : null;
+            right = index > 0 ? text.Substring(index + 1) : null;
+            return index > 0;
+        }
+
+        /// <summary>
+        /// An invariant-culture number; 0 when the text is none.
+        /// </summary>
+        private static double Number(string text)
+        {
+            return double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double number) ? number : 0;
+        }
+
+        /// <summary>
+        /// The attachment's type code, by its extension, in the order of AttachmentType in the
+        /// program: 0 unknown, 1 model, 2 drawing, 3 image, 4 document.
+        /// </summary>
+        private static int AttachmentTypeOf(string file)
+        {
+            string extension = Path.GetExtension(file).ToLowerInvariant();
+            if (extension.Contains("drw"))
+                return 2;
+            if (extension.Contains("asm") || extension.Contains("prt"))
+                return 1;
+            if (new[] { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tif", ".tiff" }.Contains(extension))
+                return 3;
+            return extension.Length > 0 ? 4 : 0;
         }
 
         /// <summary>
@@ -90,7 +230,8 @@ namespace IEdw
         public bool isRenderSystem { get; }
 
         /// <summary>
-        /// Recorded as the program sets it from the section events of the 3D views; false at start.
+        /// Recorded as the program sets it from the section events of the 3D views; at start true
+        /// for a drawing, false for a part or an assembly.
         /// </summary>
         public bool HasNoSection { get; set; }
 
@@ -112,8 +253,8 @@ namespace IEdw
         }
 
         /// <summary>
-        /// Writes the document back to its file, less the attachments marked for delete. A
-        /// read-only document is not written.
+        /// Writes the document back to its file, less the lines of the attachments marked for
+        /// delete. A read-only document is not written.
         /// </summary>
         public void Save()
         {
@@ -143,7 +284,14 @@ namespace IEdw
 
         private void Write(string path)
         {
-            Attachments.RemoveAll(a => a.MarkedForDelete);
+            HashSet<int> dropped = new HashSet<int>(Attachments.Where(a => a.MarkedForDelete).Select(a => a.Line));
+            if (dropped.Count > 0)
+            {
+                Attachments.RemoveAll(a => a.MarkedForDelete);
+                foreach (IEdw_Attachment attachment in Attachments)
+                    attachment.Line -= dropped.Count(line => line < attachment.Line);
+                mBytes = Encoding.UTF8.GetBytes(string.Join("\n", Lines().Where((text, line) => !dropped.Contains(line))));
+            }
             File.WriteAllBytes(path, mBytes);
         }
 
@@ -218,7 +366,7 @@ namespace IEdw
         public bool ShadowEnabled { get; set; }
 
         /// <summary>
-        /// The skies and floors the scene offers: image files, none until a test adds them.
+        /// The skies and floors the scene offers: image files.
         /// </summary>
         public IEdw_Info GetInfo() => mSceneInfo;
 
@@ -260,17 +408,24 @@ namespace IEdw
         /// A marked attachment is dropped from the document when the document is next saved.
         /// </summary>
         public bool MarkedForDelete { get; set; }
+
+        /// <summary>
+        /// The index of its line among the document file's lines.
+        /// </summary>
+        internal int Line { get; set; }
     }
 
     /// <summary>
-    /// The configurations of a document: one, "Default", which is the active one.
+    /// The configurations of a document, the first of them active at start; a document that
+    /// names none has one, "Default".
     /// </summary>
     public class IEdw_ConfigMgr
     {
-        internal IEdw_ConfigMgr(IEdw_Doc doc)
+        internal IEdw_ConfigMgr(IEdw_Doc doc, IEnumerable<string> names)
         {
-            ActiveConfig = new IEdw_Config(doc, "Default");
-            Configs.Add(ActiveConfig);
+            foreach (string name in names.DefaultIfEmpty("Default"))
+                Configs.Add(new IEdw_Config(doc, name));
+            ActiveConfig = Configs[0];
         }
 
         public List<IEdw_Config> Configs { get; } = new List<IEdw_Config>();
@@ -324,7 +479,7 @@ namespace IEdw
     }
 
     /// <summary>
-    /// The mass properties of a document, in kilograms and metres until a test sets them (zero),
+    /// The mass properties of a document, in kilograms and metres (zero unless set),
     /// reported in the length unit and with the decimals asked for.
     /// </summary>
     public class IEdw_MassProperties

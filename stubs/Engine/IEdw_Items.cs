@@ -1,4 +1,4 @@
-// Stand-in for the viewer engine (a CAD renderer that cannot be had here): the studies, tables, weld beads and render-mode scene items of a document, as plain lists a test may fill.
+// Stand-in for the viewer engine (a CAD renderer that cannot be had here): the studies, tables, weld beads and render-mode scene items of a document, as plain lists filled from the document's file (or by a test).
 using System.Collections.Generic;
 
 namespace IEdw
@@ -130,7 +130,14 @@ namespace IEdw
 
         public long NodeID { get; set; }
 
+        public string Name { get; set; }
+
         public List<IEdw_NSnode> Children { get; } = new List<IEdw_NSnode>();
+
+        /// <summary>
+        /// The tree shows a node by its name.
+        /// </summary>
+        public override string ToString() => Name;
     }
 
     /// <summary>
