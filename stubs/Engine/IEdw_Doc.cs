@@ -62,9 +62,10 @@ namespace IEdw
             HasNoSection = !isPart && !isAssembly;
 
             m3DViewsMgr = new IEdw_3DViewsMgr(this);
-            mConfigMgr = new IEdw_ConfigMgr(this, Items().Where(i => i.Kind == "configuration").Select(i => i.Value));
+            List<(int Line, string Kind, string Value)> items = Items().ToList();
+            mConfigMgr = new IEdw_ConfigMgr(this, items.Where(i => i.Kind == "configuration").Select(i => i.Value));
             mMassProperties = new IEdw_MassProperties(this);
-            ReadItems();
+            ReadItems(items);
         }
 
         /// <summary>
@@ -75,10 +76,8 @@ namespace IEdw
             string[] lines = Lines();
             for (int line = 0; line < lines.Length; line++)
             {
-                string text = lines[line].Trim().TrimStart('\uFEFF');
-                int equals = text.IndexOf('=');
-                if (equals > 0)
-                    yield return (line, text.Substring(0, equals), text.Substring(equals + 1));
+                if (Split(lines[line].Trim().TrimStart('\uFEFF'), '=', out string kind, out string value))
+                    yield return (line, kind, value);
             }
         }
 
@@ -91,10 +90,10 @@ namespace IEdw
         /// Fills the lists from the file's items; configurations are read by the manager. Paths
         /// are relative to the document's folder, numbers invariant, in kilograms and metres.
         /// </summary>
-        private void ReadItems()
+        private void ReadItems(IEnumerable<(int Line, string Kind, string Value)> items)
         {
             string folder = Path.GetDirectoryName(mFileName) ?? "";
-            foreach ((int line, string kind, string value) in Items())
+            foreach ((int line, string kind, string value) in items)
             {
                 switch (kind)
                 {
