@@ -25,7 +25,7 @@ namespace edLib
         public IEnumerable<object> Panels => new object[]
         {
             _3dviews, animations, annotations, attachments, crosssection, measure, markup,
-            modelbreakviews, configs, components, massproperties, fileproperties
+            modelbreakviews, configs, components, studies, massproperties, fileproperties
         };
 
         /// <summary>

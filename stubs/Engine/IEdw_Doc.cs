@@ -157,6 +157,18 @@ namespace IEdw
                     case "floor":
                         mSceneInfo.Floors.Add(Path.Combine(folder, value));
                         break;
+                    case "study":
+                        mStudyMgr.AddStudy(value);
+                        break;
+                    case "fixture":
+                        mStudyMgr.Fixtures.Add(value);
+                        break;
+                    case "force":
+                        mStudyMgr.Forces.Add(value);
+                        break;
+                    case "pressure":
+                        mStudyMgr.Pressures.Add(value);
+                        break;
                     case "node":
                         SceneNodes.Add(new IEdw_NSnode { NodeID = SceneNodes.Count + 1, Name = value });
                         break;

@@ -43,6 +43,19 @@ namespace IEdw
         {
             return id == Root.ID ? Root : Studies.Find(s => s.ID == id);
         }
+
+        /// <summary>
+        /// Adds the study "NAME" under the root, or "PARENT/NAME" under the last study named
+        /// PARENT (the root when there is none).
+        /// </summary>
+        internal void AddStudy(string text)
+        {
+            int slash = text.IndexOf('/');
+            IEdw_Study parent = slash > 0 ? Studies.FindLast(s => s.Name == text.Substring(0, slash)) ?? Root : Root;
+            IEdw_Study study = new IEdw_Study { ID = Studies.Count + 1, Name = text.Substring(slash + 1), ParentID = parent.ID };
+            parent.ChildIDs.Add(study.ID);
+            Studies.Add(study);
+        }
     }
 
     public class IEdw_Study
