@@ -28,11 +28,9 @@ namespace edLib
             {
                 FolderName = folderDialog.SelectedPath;
                 PathTextBox.Text = FolderName;
+                // A browsed folder closes the dialog with true; a cancelled browse leaves it open.
+                this.DialogResult = true;
             }
-
-            // The dialog closes with true even when the folder browser is cancelled, so FolderName
-            // may still be empty.
-            this.DialogResult = true;
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Interop;
@@ -132,10 +133,11 @@ namespace edLib
         public static void CloseActiveDocument(int dummy)
         {
             Collection<SceneMain> scenes = SceneMain.SceneCollection;
-            // Only the window of the first scene in the shared collection is closed. An empty
-            // collection does nothing.
-            if (scenes.Count > 0)
-                scenes[0].GetMainWindow.Close();
+            // The tab of the engine's active document is closed, in whichever window holds it. With
+            // no such tab nothing is closed.
+            SceneMain active = scenes.FirstOrDefault(scene => scene.Doc != null && scene.Doc == BaseWindow.EdwApp.ActiveDocument());
+            if (active != null)
+                active.GetMainWindow.CloseScene(active);
         }
 
         /// <summary>

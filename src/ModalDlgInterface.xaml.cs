@@ -27,10 +27,12 @@ namespace edLib
 
         public bool? ShowDlg()
         {
+            // ShowDialog returns false, not null, when the dialog closes without DialogResult being
+            // set, so Closing tells that case. In that case the first main window is closed too.
+            bool closedWithoutResult = false;
+            Closing += (sender, e) => closedWithoutResult = DialogResult == null;
             bool? retVal = ShowDialog();
-            // Null means the dialog closed without DialogResult being set. In that case the first
-            // main window is closed too.
-            if (retVal == null)
+            if (closedWithoutResult)
             {
                 BaseWindow.mainWindowCollection[0].Close();// if the user closes via the X, we'll get to this case
             }

@@ -122,8 +122,9 @@ namespace edLib
                     ie_ = sEnoviaURL.IndexOf("/ematrix");
                 }
 
+                // A URL with neither path segment is kept to its end.
                 int tmpLen = sEnoviaURL.Length;
-                sEnoviaURL = sEnoviaURL.Substring(is_ + 3, ie_ - is_ - 3);
+                sEnoviaURL = sEnoviaURL.Substring(is_ + 3, (ie_ < 0 ? tmpLen : ie_) - is_ - 3);
                 sNamedSpace = node.Attributes["NamedSpace"].Value;
                 xmlDocument.Load(appsInfoFile.FullName);
                 XmlNamespaceManager nm = new XmlNamespaceManager(xmlDocument.NameTable);
@@ -180,7 +181,14 @@ namespace edLib
                     // index survive.
                     if (fi.Extension.ToLower() != ".xml")
                     {
-                        File.Delete(fi.FullName);
+                        // A file in use stays; the others are still removed.
+                        try
+                        {
+                            File.Delete(fi.FullName);
+                        }
+                        catch (IOException)
+                        {
+                        }
                     }
                 }
             }
@@ -210,9 +218,9 @@ namespace edLib
                     throw new Exception("Could not retrieve the connection manager - connection to 3dexp failed");
                 }
 
-                // The preferred context is used either when no named space is cached (empty or
+                // The preferred context is used either when no named space is cached (none, empty or
                 // blank) or when the cached PreferredContext flag is "true".
-                mMgr.UsePreferredContext(sNamedSpace.Trim().Length == 0 || sPreferredContext == "true");
+                mMgr.UsePreferredContext(string.IsNullOrWhiteSpace(sNamedSpace) || sPreferredContext == "true");
                 mUp = true;
                 // The cache directory is created here if needed. ExtractServerInformation, which
                 // runs earlier, only reads from it and reports an error if it is absent.
@@ -313,15 +321,18 @@ namespace edLib
             UInt16 msgStep = Convert.ToUInt16((lParam >> 11) & 0XFF);
             UInt16 msgEnd = Convert.ToUInt16((lParam >> 19) & 0XFF);
             // Steps 255, 254 and 248 are checked before the message ID is looked at. For those
-            // steps the switch never runs, so mBusy is left as it was.
+            // steps the switch never runs; the two error steps end the pending request, so they
+            // clear mBusy, and 248 leaves it as it was.
             if (msgStep == 255)
             {
                 ErrorMessageBox(App.GetResourceString(ResourceStrings.text3Dexperror1), MessageBoxImage.Error);
                 ForceBusyCursor.Restore();
+                Get3DExpWindow().mBusy = false;
             }
             else if (msgStep == 254)
             {
                 ForceBusyCursor.Restore();
+                Get3DExpWindow().mBusy = false;
                 ErrorMessageBox(App.GetResourceString(ResourceStrings.text3Dexperror2), MessageBoxImage.Error);
             }
             else if (msgStep == 248)
@@ -731,7 +742,10 @@ namespace edLib
 
             sOpenDialog.UpdateSearchTally();
 
-            UpdatePreviews();
+            if (iDoPreviews)
+            {
+                UpdatePreviews();
+            }
         }
         private static void OnUIEvent(object sender, ThreeDExpEventArgs e)
         {
@@ -968,12 +982,13 @@ namespace edLib
             {
                 // Only a non-empty cached cookie triggers the blocking cookie login. Otherwise the
                 // method returns and the user stays logged out.
-                if (sCASCookie.Length > 0)
+                if (!string.IsNullOrEmpty(sCASCookie))
                 {
                     mTryingRememberedCASCookie = true;
                     if (mMgr.LoginWithCASCookie_Block(sCASCookie, sNamedSpace, sEnoviaURL, sCASServer))
                     {
                         mLoggedIn = true;
+                        mTryingRememberedCASCookie = false;
 
                         // showing toggleAll3DExpMenus
                         BaseWindow.ToggleAll3DExpMenuStateCallback(true);
@@ -981,7 +996,7 @@ namespace edLib
                     else
                     {
                         // This flag was set just above, so a failed cookie login always clears the
-                        // stored cookie.
+                        // stored cookie. Either way the flag ends with the attempt.
                         if (mTryingRememberedCASCookie)
                         {
                             sCASCookie = "";
@@ -1162,6 +1177,9 @@ namespace edLib
                 // checks that follow read server flags such as _FILEEXISTS from it.
                 lSaved = mMgr.IsFileInDB_Block(lSaved);
                 ForceBusyCursor.Restore();
+                // The query has returned and the check-in below is synchronous, so no reply
+                // message will clear mBusy.
+                lWindow.mBusy = false;
             }
 
             // FinalizeObjectForSave returns at once for null, so the null check that follows still
@@ -1222,6 +1240,12 @@ namespace edLib
                 lWindow.mBusy = true;
                 lSaved = mMgr.IsFileInDB_Block(lSaved);
                 ForceBusyCursor.Restore();
+                if (lSaved == null)
+                {
+                    ErrorMessageBox(App.GetResourceString(ResourceStrings.text3Dexperror6), MessageBoxImage.Error);
+                    mBusy = false;
+                    return; // EXIT EARLY
+                }
             }
 
             // Despite its name, this flag is true when any lock holder is reported, whoever it is.
