@@ -49,7 +49,7 @@ namespace edLib
             }
             catch (Exception e)
             {
-                EModelMessageBox.Show(e.InnerException.ToString(), "eDrawings", MessageBoxButton.OK);
+                EModelMessageBox.Show((e.InnerException ?? e).ToString(), "eDrawings", MessageBoxButton.OK);
             }
         }
 

@@ -75,8 +75,10 @@ namespace edLib
         }
         protected override void Dispose(bool disposing)
         {
-            // The view is disposed before the base class tears down the hosted window.
-            theView.Dispose();
+            // On an explicit dispose, the view is disposed before the base class tears down the
+            // hosted window; the finalizer leaves it to its own.
+            if (disposing)
+                theView.Dispose();
             base.Dispose(disposing);
         }
     }

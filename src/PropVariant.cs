@@ -80,6 +80,9 @@ namespace edLib
 
         public void Dispose()
         {
+            // Frees the string copy; freeing a zero pointer does nothing.
+            Marshal.FreeCoTaskMem(this.ptr);
+            this.ptr = IntPtr.Zero;
             GC.SuppressFinalize(this);
         }
 

@@ -115,7 +115,7 @@ namespace edLib
         }
 
         /// <summary>
-        /// Adds one node per child table and returns the length of the child list, which the caller
+        /// Adds one node per child table and returns the number of nodes added, which the caller
         /// adds to its item total.
         /// </summary>
         public int PopulateSubNodes()
@@ -137,8 +137,9 @@ namespace edLib
                     }
                     else
                     {
-                        // If a child's ID cannot be wrapped, nodes are added from the manager's
-                        // table list instead, skipping null entries.
+                        // If a child's ID cannot be wrapped, the nodes are made from the manager's
+                        // table list instead, once, skipping null entries.
+                        this.subNodes.Clear();
                         if (m_edwTblMgr.HasTables)
                         {
                             foreach (IEdw_Table table in m_edwTblMgr.Tables)
@@ -151,14 +152,15 @@ namespace edLib
                                 }
                             }
                         }
+                        break;
                     }
                 }
-                return currTables.Count;
+                return this.subNodes.Count;
             }
             catch (System.Security.SecurityException e)
             {
                 Console.WriteLine(e.Message);
-                return 0; // Error
+                return this.subNodes.Count; // Error: the nodes added so far stay
             }
         }
 

@@ -294,8 +294,7 @@ namespace edLib
 
         /// <summary>
         /// With a non-null imageFile, that single entry is added or removed; with null, every
-        /// custom sky from the window is appended again, so entries already in the list can appear
-        /// twice.
+        /// custom sky from the window that the list does not hold yet is appended.
         /// </summary>
         public void refreshCustomSky(ImageFile imageFile, Boolean remove)
         {
@@ -327,7 +326,8 @@ namespace edLib
                     {
                         foreach (ImageFile image in customSkies)
                         {
-                            mSkyList.Add(image);
+                            if (!mSkyList.Contains(image))
+                                mSkyList.Add(image);
                         }
                     }
                 }
@@ -377,7 +377,8 @@ namespace edLib
                     {
                         foreach (ImageFile image in customFloors)
                         {
-                            mFloorList.Add(image);
+                            if (!mFloorList.Contains(image))
+                                mFloorList.Add(image);
                         }
                     }
                 }
