@@ -22,15 +22,15 @@ namespace edLib
 
         private void ShowStudies(IEdw_Doc doc)
         {
-            IEdw_StudyMgr studyMgr = doc?.GetStudyMgr();
+            // Each data class tells whether its list is shown; with no document none is.
+            Visibility fixtures = Visibility.Collapsed, forces = Visibility.Collapsed, pressures = Visibility.Collapsed;
             Tree_Studies.DataContext = doc == null ? null : new StudyData(doc);
-            // The data classes take a visibility by value, so each list's is set here.
-            List_Fixtures.DataContext = doc == null ? null : new FixtureData(doc, Visibility.Collapsed);
-            List_Forces.DataContext = doc == null ? null : new ForceData(doc, Visibility.Collapsed);
-            List_Pressures.DataContext = doc == null ? null : new PressureData(doc, Visibility.Collapsed);
-            List_Fixtures.Visibility = studyMgr != null && studyMgr.HasFixtures ? Visibility.Visible : Visibility.Collapsed;
-            List_Forces.Visibility = studyMgr != null && studyMgr.HasForces ? Visibility.Visible : Visibility.Collapsed;
-            List_Pressures.Visibility = studyMgr != null && studyMgr.HasPressures ? Visibility.Visible : Visibility.Collapsed;
+            List_Fixtures.DataContext = doc == null ? null : new FixtureData(doc, ref fixtures);
+            List_Forces.DataContext = doc == null ? null : new ForceData(doc, ref forces);
+            List_Pressures.DataContext = doc == null ? null : new PressureData(doc, ref pressures);
+            List_Fixtures.Visibility = fixtures;
+            List_Forces.Visibility = forces;
+            List_Pressures.Visibility = pressures;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace edLib.Models
 
         #region Constructors
 
-        public FixtureData(IEdw_Doc doc, System.Windows.Visibility Fixtures_Visibility)
+        public FixtureData(IEdw_Doc doc, ref System.Windows.Visibility Fixtures_Visibility)
         {
             mRootNodes = new ObservableCollection<FixtureNode>();
 
@@ -153,7 +153,7 @@ namespace edLib.Models
 
         #region Constructors
 
-        public ForceData(IEdw_Doc doc,System.Windows.Visibility Forces_Visibility)
+        public ForceData(IEdw_Doc doc,ref System.Windows.Visibility Forces_Visibility)
         {
             rootNodes = new ObservableCollection<ForceNode>();
 
@@ -263,7 +263,7 @@ namespace edLib.Models
 
         #region Constructors
 
-        public PressureData(IEdw_Doc doc,System.Windows.Visibility Pressures_Visibility)
+        public PressureData(IEdw_Doc doc,ref System.Windows.Visibility Pressures_Visibility)
         {
             mRootNodes = new ObservableCollection<PressureNode>();
 

@@ -111,9 +111,8 @@ namespace edLib.Services
         bool SwitchDataContext(IEdw_Doc doc)
         {
             mTheDoc = doc;
-            // A null document passes this check and then reaches ContainsKey, which throws on a
-            // null key.
-            if (doc != null && !doc.HasAnnotations)
+            // With no document, or one without annotations, there is nothing to show.
+            if (doc == null || !doc.HasAnnotations)
             {
                 return false;
             }
@@ -134,7 +133,7 @@ namespace edLib.Services
 
         private void RemoveDocument(IEdw_Doc doc)
         {
-            if (doc != null && !doc.HasAnnotations)
+            if (doc == null || !doc.HasAnnotations)
             {
                 return;
             }

@@ -41,52 +41,56 @@ namespace edLib.Services
         private void tSectionXZ_Execute(object obj)
         {
             // The XZ button aligns to the Y axis, because the XZ plane has a Y normal.
-            this.mXSectionMgr_View.AlignToYAxis();
+            this.mXSectionMgr_View?.AlignToYAxis();
             updateState();
         }
         private void tSectionYZ_Execute(object obj)
         {
             // The YZ button aligns to the X axis, because the YZ plane has an X normal.
-            this.mXSectionMgr_View.AlignToXAxis();
+            this.mXSectionMgr_View?.AlignToXAxis();
             updateState();
         }
         private void tSectionYX_Execute(object obj)
         {
             // The YX button aligns to the Z axis, because the YX plane has a Z normal.
-            this.mXSectionMgr_View.AlignToZAxis();
+            this.mXSectionMgr_View?.AlignToZAxis();
             updateState();
         }
         private void tFacePlane_Execute(object obj)
         {            
-            this.mXSectionMgr_View.AlignToFace();
+            this.mXSectionMgr_View?.AlignToFace();
             updateState();
         }
         private void tNormalTo_Execute(object obj)
         {
             // Only the camera moves here and the plane is unchanged, so the toolbar state needs no
             // refresh.
-            this.mXSectionMgr_View.AlignCameraToPlane();
+            this.mXSectionMgr_View?.AlignCameraToPlane();
         }
         private void tSectionFlip_Execute(object obj)
         {
             // The bound toggle has already changed SectionState.flip_plane by the time the command
             // runs. Its new value is pushed to the manager, and updateState reads it back.
             bool flipped = this.mCrossSectionVM.SectionState.flip_plane;
-            this.mXSectionMgr_View.Flipped = this.mCrossSectionVM.SectionState.flip_plane;
+            // Like updateState, the commands do nothing without a current view manager.
+            if (this.mXSectionMgr_View != null)
+                this.mXSectionMgr_View.Flipped = this.mCrossSectionVM.SectionState.flip_plane;
             updateState();
         }
         private void tSectionHide_Execute(object obj)
         {
             bool show_plane = this.mCrossSectionVM.SectionState.show_plane;
             // The same push-then-read-back order as the flip toggle applies to plane visibility.
-            this.mXSectionMgr_View.ShowPlane = this.mCrossSectionVM.SectionState.show_plane;
+            if (this.mXSectionMgr_View != null)
+                this.mXSectionMgr_View.ShowPlane = this.mCrossSectionVM.SectionState.show_plane;
             updateState();
         }
         private void tSectionCap_Execute(object obj)
         {
             bool show_cap = this.mCrossSectionVM.SectionState.show_cap;
             // The same push-then-read-back order as the flip toggle applies to the cap.
-            this.mXSectionMgr_View.ShowCap = this.mCrossSectionVM.SectionState.show_cap;
+            if (this.mXSectionMgr_View != null)
+                this.mXSectionMgr_View.ShowCap = this.mCrossSectionVM.SectionState.show_cap;
             updateState();
         }
 

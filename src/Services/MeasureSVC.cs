@@ -117,7 +117,7 @@ namespace edLib.Services
         /// <param name="obj">obj</param>
         void tOnIncrementClick(object obj)
         {
-            if(mMeasureVM.DenomText != "")
+            if(long.TryParse(mMeasureVM.DenomText, out _))
             {
                 mMeasureVM.DenomText = Convert.ToString(Convert.ToInt64(mMeasureVM.DenomText) + 1);
                 DenominatorCheck();
@@ -132,7 +132,7 @@ namespace edLib.Services
         /// <param name="obj">obj</param>
         void tOnDecrementClick(object obj)
         {
-            if(mMeasureVM.DenomText != "")
+            if(long.TryParse(mMeasureVM.DenomText, out _))
             {
                 mMeasureVM.DenomText = Convert.ToString(Convert.ToInt64(mMeasureVM.DenomText) - 1);
                 DenominatorCheck();
@@ -147,7 +147,7 @@ namespace edLib.Services
         /// <param name="obj">obj</param>
         void tOnEnter(object obj)
         {
-            if(mMeasureVM.DenomText != "")
+            if(long.TryParse(mMeasureVM.DenomText, out _))
             {
                 DenominatorCheck();
                 return;
@@ -264,9 +264,9 @@ namespace edLib.Services
             mMeasureVM.MeasureState.filter_point_allowed = mMeasureMgr_View.GetFilterAllowed(MeasureFilterType.cByVertex);
 
 
-            angularUnitsDictionary?.Add(theDoc, 0);
+            angularUnitsDictionary?.Add(theDoc, (int)mMeasureMgr_View.GetAngularUnitIndex);
             linearUnitsDictionary?.Add(theDoc, (int)mMeasureMgr_View.GetLinearUnitIndex);
-            cylMeasureTypeDictionary?.Add(theDoc, 0);
+            cylMeasureTypeDictionary?.Add(theDoc, (int)mMeasureMgr_View.GetCylMeasureTypeIndex);
 
             mMeasureVM.Linearunits_SelectedIndex = -1;
             mMeasureVM.Angularunits_SelectedIndex = -1;
@@ -395,6 +395,8 @@ namespace edLib.Services
             {
                 mMeasureVM.NearestFractionEnabled = true;
                 mMeasureVM.DenomEnabled = true;
+                if (!int.TryParse(mMeasureVM.DenomText, out _))
+                    mMeasureVM.DenomText = "2";
                 if (mMeasureVM.FractionChecked)
                 {
                     mMeasureMgr_View.GetDenominator(Convert.ToInt32(mMeasureVM.DenomText), mMeasureVM.NearestFractionChecked);
@@ -405,7 +407,7 @@ namespace edLib.Services
         // Handles clicking on the Nearest Fraction checkbox
         internal void NearestFractionStatusChanged()
         {
-            if (mMeasureVM.DenomText == "")
+            if (!int.TryParse(mMeasureVM.DenomText, out _))
                 mMeasureVM.DenomText = "2";
             if (mMeasureVM.FractionChecked)
                 mMeasureMgr_View.GetDenominator(Convert.ToInt32(mMeasureVM.DenomText), mMeasureVM.NearestFractionChecked);

@@ -181,6 +181,9 @@ namespace edLib.Services
                 return false;
             }
 
+            // Only the document shown updates the list.
+            if (mTheDoc != null)
+                mTheDoc.GetMBVMgr().OnMBVChanged -= UpdateTheUI;
             mTheDoc = doc;
             
             IEdw_MBVMgr edw_MBVmgr = mTheDoc.GetMBVMgr();
@@ -253,7 +256,12 @@ namespace edLib.Services
         private bool SwitchDataContext(IEdw_Doc doc)
         {
 
+            // The break-change event follows the document shown.
+            if (mTheDoc != null)
+                mTheDoc.GetMBVMgr().OnMBVChanged -= UpdateTheUI;
             mTheDoc = doc;
+            if (mTheDoc != null)
+                mTheDoc.GetMBVMgr().OnMBVChanged += UpdateTheUI;
             BaseWindow baseWindow = BaseWindow.mainWindowCollection[BaseWindow.mainWindowCollection.Count - 1];
             bool hasMBVs = false;
             if (mTheDoc != null && mDataContextDictionary != null && mDataContextDictionary.ContainsKey(mTheDoc))

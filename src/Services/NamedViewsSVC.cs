@@ -88,7 +88,9 @@ namespace edLib.Services
                 return;
             }
 
-            // Set the data
+            // Set the data; only the document shown keeps the section event.
+            if (theDoc != null)
+                theDoc.Get3DViewsMgr().SectionSelection -= this.edw3DViewsmgr_SectionSelection;
             theDoc = doc;
 
             mNamedViewsVM.NamedViewData = new NamedViewData(theDoc);
@@ -115,12 +117,17 @@ namespace edLib.Services
         /// </summary>
         public void SwitchDataContext(IEdw_Doc doc)
         {
+            // The section event follows the document shown.
+            if (theDoc != null)
+                theDoc.Get3DViewsMgr().SectionSelection -= this.edw3DViewsmgr_SectionSelection;
             theDoc = doc;
+            if (theDoc != null)
+                theDoc.Get3DViewsMgr().SectionSelection += this.edw3DViewsmgr_SectionSelection;
 
             BaseWindow baseWindow = BaseWindow.mainWindowCollection[BaseWindow.mainWindowCollection.Count - 1];
 
             // Set the data
-            if (DataContextDictionary != null && DataContextDictionary.ContainsKey(doc))
+            if (DataContextDictionary != null && doc != null && DataContextDictionary.ContainsKey(doc))
             {
                 mNamedViewsVM.NamedViewData = DataContextDictionary[theDoc];
                 mNamedViewsVM.HasNamedViews = (mNamedViewsVM.NamedViewData.DataItemsCount > 0);
@@ -174,7 +181,7 @@ namespace edLib.Services
                 return;
             }
 
-            if (namedViews.SelectedIndex == -1 || namedViews.SelectedItem == null)
+            if (theDoc == null || namedViews.SelectedIndex == -1 || namedViews.SelectedItem == null)
             {
                 return;
             }
@@ -205,6 +212,12 @@ namespace edLib.Services
                 else
                 {
                     edw3dm.Set3dView(_3dView.Index);
+                    // The view shown before is no longer the active one.
+                    foreach (NamedViewNode node in namedViews.Items)
+                    {
+                        if (node != _3dView)
+                            node.Active = false;
+                    }
                     _3dView.Active = !_3dView.Active;
                 }
             }

@@ -411,11 +411,12 @@ namespace edLib.Services
         {
             BaseWindow theSheetView = BaseWindow.mainWindowCollection[BaseWindow.mainWindowCollection.Count - 1];
             if (theSheetView.BtbControl.modelbreakviews.List_MBVs.DataContext == null) return;
+            bool picked = false;
             foreach (MBVNode mbv in theSheetView.BtbControl.modelbreakviews.ModelBreakViewsVM.List_MBVs.RootNodes)
             {
                 if (mbv.MBVName == mbvName)
                 {
-                    theSheetView.BtbControl.tSection.IsEnabled = false;
+                    picked = true;
                     mbv.Active = true;
                 }
                 else if (mbv.Active)
@@ -425,6 +426,10 @@ namespace edLib.Services
                     theSheetView.DocProps.IsMBVSelected = false;
                 }
             }
+            // Disabled after the loop, so a previously active view later in the list does not
+            // enable it again.
+            if (picked)
+                theSheetView.BtbControl.tSection.IsEnabled = false;
         }
 
         /// <summary>
