@@ -64,8 +64,6 @@ namespace edLib
 
         public static void ExtractServerInformation()
         {
-            // This value is not used later in the method.
-            double ticksSinceEpoch = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
             DirectoryInfo di = new DirectoryInfo(System.Environment.GetEnvironmentVariable("LocalAppData") + "\\swcachedir");
             try
             {
@@ -115,20 +113,17 @@ namespace edLib
                 // the "true" comparison in the constructor both rely on that.
                 sEnoviaURL = node.Attributes["ServerUrl"].Value.ToLower();
                 sPreferredContext = node.Attributes["PreferredContext"].Value.ToLower();
-                int is_ = sEnoviaURL.IndexOf("://");
-                int ie_ = sEnoviaURL.IndexOf("/enovia");
-                if (ie_ < 0)
+                int schemeIndex = sEnoviaURL.IndexOf("://");
+                int pathIndex = sEnoviaURL.IndexOf("/enovia");
+                if (pathIndex < 0)
                 {
-                    ie_ = sEnoviaURL.IndexOf("/ematrix");
+                    pathIndex = sEnoviaURL.IndexOf("/ematrix");
                 }
 
                 // A URL with neither path segment is kept to its end.
-                int tmpLen = sEnoviaURL.Length;
-                sEnoviaURL = sEnoviaURL.Substring(is_ + 3, (ie_ < 0 ? tmpLen : ie_) - is_ - 3);
+                sEnoviaURL = sEnoviaURL.Substring(schemeIndex + 3, (pathIndex < 0 ? sEnoviaURL.Length : pathIndex) - schemeIndex - 3);
                 sNamedSpace = node.Attributes["NamedSpace"].Value;
                 xmlDocument.Load(appsInfoFile.FullName);
-                XmlNamespaceManager nm = new XmlNamespaceManager(xmlDocument.NameTable);
-                nm.AddNamespace("ds", "http://www.cad-vendor.example/ds6w/AppsMngt");
                 XmlNode appsInfoNode = xmlDocument.DocumentElement.FirstChild;
                 // The loop assumes an "app" element exists among the root's children. If it does
                 // not, the loop throws and the catch below shows the generic error.
@@ -311,15 +306,14 @@ namespace edLib
                 return true;
             }
 
-            const long HIGH_BIT_MASK = 0x01L;
-            bool lSuccess = (lParam & HIGH_BIT_MASK) != 0;
+            const long SUCCESS_BIT_MASK = 0x01L;
+            bool lSuccess = (lParam & SUCCESS_BIT_MASK) != 0;
             // The lParam packs the reply as bit fields. Bit 0 is the success flag, bits 1 to 8 are
             // the message ID, bits 11 to 18 are the step and bits 19 to 26 are the end marker. For
             // example, lParam 0x5B is 0b1011011, which gives success 1 and msgID (0x5B >> 1) &
             // 0xFF = 45.
             UInt16 msgID = Convert.ToUInt16((lParam >> 1) & 0XFF);
             UInt16 msgStep = Convert.ToUInt16((lParam >> 11) & 0XFF);
-            UInt16 msgEnd = Convert.ToUInt16((lParam >> 19) & 0XFF);
             // Steps 255, 254 and 248 are checked before the message ID is looked at. For those
             // steps the switch never runs; the two error steps end the pending request, so they
             // clear mBusy, and 248 leaves it as it was.
@@ -1248,8 +1242,7 @@ namespace edLib
                 }
             }
 
-            // Despite its name, this flag is true when any lock holder is reported, whoever it is.
-            bool isLockedByThisUser = !string.IsNullOrWhiteSpace(lSaved.GetProperty("_LockedBy"));
+            bool isLocked = !string.IsNullOrWhiteSpace(lSaved.GetProperty("_LockedBy"));
             bool isKnownToExistInDB = lSaved.GetProperty("_FILEEXISTS") == "true";
             bool isKnownToBeInError = lSaved.GetProperty("_ERROR") == "true";
             if (iAsNew)
@@ -1278,7 +1271,7 @@ namespace edLib
 
                 return;
             }
-            else if (isKnownToExistInDB & isLockedByThisUser)
+            else if (isKnownToExistInDB & isLocked)
             {
                 string lmessageBoxText = App.GetResourceString(ResourceStrings.text3Dsave3);
                 string lcaption = "eDrawings";
@@ -1300,7 +1293,7 @@ namespace edLib
 
                 return;
             }
-            else if (isKnownToExistInDB && !isLockedByThisUser)
+            else if (isKnownToExistInDB && !isLocked)
             {
                 // When the user chooses No, control goes back to the local editor: each open tab
                 // whose title matches gets a local Save As, and this window is closed.
@@ -1446,35 +1439,35 @@ namespace edLib
             swfi.SetProperty("seldepdoc", "true");
             swfi.SetProperty("_OwnsChildren", "true");
             string lCSSpaceName = swfi.GetProperty("collabspace");
-            // swfi2 is the preview image attached as a ViewableOf child. It takes the parent's
-            // collaborative space so both objects end up together.
-            SWFileInfoWrapper swfi2 = new SWFileInfoWrapper();
-            swfi2.SetParent(swfi);
-            swfi2.SetProperty("_RelationToParent", "ViewableOf");
+            // swfiPreview is the preview image attached as a ViewableOf child. It takes the
+            // parent's collaborative space so both objects end up together.
+            SWFileInfoWrapper swfiPreview = new SWFileInfoWrapper();
+            swfiPreview.SetParent(swfi);
+            swfiPreview.SetProperty("_RelationToParent", "ViewableOf");
             if (!string.IsNullOrWhiteSpace(lCSSpaceName))
             {
-                swfi2.SetProperty("collabspace", lCSSpaceName);
+                swfiPreview.SetProperty("collabspace", lCSSpaceName);
             }
 
             string lPath = LocalDirectory + "\\" + swfi.GetProperty("title");
-            string lPath2 = LocalDirectory + "\\IMAGE_" + swfi.GetProperty("title");
+            string lPreviewPath = LocalDirectory + "\\IMAGE_" + swfi.GetProperty("title");
             swfi.SetProperty("dirname", LocalDirectory);
             // Preview path example: for title "gear.eprt" the image is "IMAGE_gear.jpg" in
             // LocalDirectory.
-            lPath2 = Path.ChangeExtension(lPath2, ".jpg");
-            swfi2.SetProperty("_Format", "jpg");
-            swfi2.SetProperty("title", Path.GetFileName(lPath2));
-            swfi2.SetProperty("name", "IMAGE_" + swfi.GetProperty("name"));
-            swfi2.SetProperty("dirname", LocalDirectory);
-            swfi2.SetProperty("selected", "true");
+            lPreviewPath = Path.ChangeExtension(lPreviewPath, ".jpg");
+            swfiPreview.SetProperty("_Format", "jpg");
+            swfiPreview.SetProperty("title", Path.GetFileName(lPreviewPath));
+            swfiPreview.SetProperty("name", "IMAGE_" + swfi.GetProperty("name"));
+            swfiPreview.SetProperty("dirname", LocalDirectory);
+            swfiPreview.SetProperty("selected", "true");
             var doc = BaseWindow.EdwApp.ActiveDocument();
             
             // The active document is written to the cache directory under its title first. The
             // JPEG preview is produced by a second SaveAs with a .jpg path.
             doc.SaveAs(lPath);
-            if (!new FileInfo(lPath2).Exists)
+            if (!new FileInfo(lPreviewPath).Exists)
             {
-                BaseWindow.EdwApp.ActiveDocument().SaveAs(lPath2);
+                BaseWindow.EdwApp.ActiveDocument().SaveAs(lPreviewPath);
             }
             else
             {
@@ -1482,8 +1475,8 @@ namespace edLib
                 {
                     // An old preview is deleted before rewriting. If the delete or save throws,
                     // the error is swallowed and the existing file, if any, remains.
-                    File.Delete(lPath2);
-                    BaseWindow.EdwApp.ActiveDocument().SaveAs(lPath2);
+                    File.Delete(lPreviewPath);
+                    BaseWindow.EdwApp.ActiveDocument().SaveAs(lPreviewPath);
                 }
                 catch (Exception ist)
                 {
@@ -1505,7 +1498,7 @@ namespace edLib
             }
             else
             {
-                string fExt = Path.GetDirectoryName(path);
+                string fDir = Path.GetDirectoryName(path);
                 string fName = Path.GetFileNameWithoutExtension(path);
                 // A user-typed name that differs from the local file's name takes priority, and
                 // its extension decides the document type.
@@ -1527,7 +1520,7 @@ namespace edLib
                 }
 
                 wrap.SetProperty("title", ifileName);
-                wrap.SetProperty("dirname", fExt);
+                wrap.SetProperty("dirname", fDir);
                 wrap.SetProperty("_path", path);
             }
 
