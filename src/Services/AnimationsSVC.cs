@@ -256,15 +256,14 @@ namespace edLib.Services
                 mAnimationsView.cbMode.SelectedIndex == -1 || mAnimationsView.cbMode.SelectedItem == null)
                 return;
 
-            AnimationNode selectedItem = new AnimationNode();
-            selectedItem = (AnimationNode)mAnimationsView.List_Animations.SelectedItem;
+            AnimationNode selectedItem = (AnimationNode)mAnimationsView.List_Animations.SelectedItem;
 
             IEdw_AnimationMgr animationMgr = theDoc.GetAnimationMgr();
             animationMgr.ActiveAnimationName = selectedItem.AnimationName;
 
             // The combo box index is passed straight to the manager as the loop type, so item
             // order must match the manager's loop-type numbering.
-            mLoopType = (int)mAnimationsView.cbMode.SelectedIndex;
+            mLoopType = mAnimationsView.cbMode.SelectedIndex;
             animationMgr.LoopType = mLoopType;
         }
         private void Speed_SelectionChanged_Execute(object obj)
@@ -273,8 +272,7 @@ namespace edLib.Services
                 mAnimationsView.cbSpeed.SelectedIndex == -1 || mAnimationsView.cbSpeed.SelectedItem == null)
                 return;
 
-            AnimationNode selectedItem = new AnimationNode();
-            selectedItem = (AnimationNode)mAnimationsView.List_Animations.SelectedItem;
+            AnimationNode selectedItem = (AnimationNode)mAnimationsView.List_Animations.SelectedItem;
 
             IEdw_AnimationMgr animationMgr = theDoc.GetAnimationMgr();
             animationMgr.ActiveAnimationName = selectedItem.AnimationName;
@@ -282,7 +280,7 @@ namespace edLib.Services
 
             // Maps the speed combo box position to a playback multiplier, e.g. index 3 plays at
             // 2x; unknown indices fall back to normal speed.
-            switch ((int)mAnimationsView.cbSpeed.SelectedIndex)
+            switch (mAnimationsView.cbSpeed.SelectedIndex)
             {
                 case 0: mSpeed = 0.25f; break;
                 case 1: mSpeed = 0.5f; break;

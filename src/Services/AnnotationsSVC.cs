@@ -233,7 +233,7 @@ namespace edLib.Services
                     {
                         AnnotationNode an = new AnnotationNode
                         {
-                            Name = layer.Key.Substring(5).ToString(),
+                            Name = layer.Key.Substring(5),
                             AnnotViewID = view.Key,
                             IsChecked = layer.Value
                         };

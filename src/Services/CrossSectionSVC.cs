@@ -71,7 +71,6 @@ namespace edLib.Services
         {
             // The bound toggle has already changed SectionState.flip_plane by the time the command
             // runs. Its new value is pushed to the manager, and updateState reads it back.
-            bool flipped = this.mCrossSectionVM.SectionState.flip_plane;
             // Like updateState, the commands do nothing without a current view manager.
             if (this.mXSectionMgr_View != null)
                 this.mXSectionMgr_View.Flipped = this.mCrossSectionVM.SectionState.flip_plane;
@@ -79,7 +78,6 @@ namespace edLib.Services
         }
         private void tSectionHide_Execute(object obj)
         {
-            bool show_plane = this.mCrossSectionVM.SectionState.show_plane;
             // The same push-then-read-back order as the flip toggle applies to plane visibility.
             if (this.mXSectionMgr_View != null)
                 this.mXSectionMgr_View.ShowPlane = this.mCrossSectionVM.SectionState.show_plane;
@@ -87,7 +85,6 @@ namespace edLib.Services
         }
         private void tSectionCap_Execute(object obj)
         {
-            bool show_cap = this.mCrossSectionVM.SectionState.show_cap;
             // The same push-then-read-back order as the flip toggle applies to the cap.
             if (this.mXSectionMgr_View != null)
                 this.mXSectionMgr_View.ShowCap = this.mCrossSectionVM.SectionState.show_cap;

@@ -44,9 +44,7 @@ namespace edLib.Services
                 return;
             }
 
-            MBVNode theItem = new MBVNode();
-
-            theItem = mModelBreakViewsVM.List_MBVs_SelectedItem;
+            MBVNode theItem = mModelBreakViewsVM.List_MBVs_SelectedItem;
 
             if(theItem != null)
             {
@@ -445,9 +443,7 @@ namespace edLib.Services
                 return;
             }
 
-            MBVNode theItem = new MBVNode();
-
-            theItem = mModelBreakViewsVM.List_MBVs_SelectedItem;
+            MBVNode theItem = mModelBreakViewsVM.List_MBVs_SelectedItem;
 
             if (theItem != null)
             {

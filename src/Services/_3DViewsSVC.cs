@@ -75,10 +75,7 @@ namespace edLib.Services
                 return;
             }
 
-            _3DViewsNode _3dViewItem = new _3DViewsNode();
-            if (_3dViewItem == null) return;
-
-            _3dViewItem = m_3DViewsVM.List_3DViews_SelectedItem;
+            _3DViewsNode _3dViewItem = m_3DViewsVM.List_3DViews_SelectedItem;
             if (_3dViewItem == null) return;
 
             if (_3dViewItem != null)
@@ -409,10 +406,10 @@ namespace edLib.Services
         /// </summary>
         private void MBVSelection(string mbvName)
         {
-            BaseWindow theSheetView = BaseWindow.mainWindowCollection[BaseWindow.mainWindowCollection.Count - 1];
-            if (theSheetView.BtbControl.modelbreakviews.List_MBVs.DataContext == null) return;
+            BaseWindow baseWindow = BaseWindow.mainWindowCollection[BaseWindow.mainWindowCollection.Count - 1];
+            if (baseWindow.BtbControl.modelbreakviews.List_MBVs.DataContext == null) return;
             bool picked = false;
-            foreach (MBVNode mbv in theSheetView.BtbControl.modelbreakviews.ModelBreakViewsVM.List_MBVs.RootNodes)
+            foreach (MBVNode mbv in baseWindow.BtbControl.modelbreakviews.ModelBreakViewsVM.List_MBVs.RootNodes)
             {
                 if (mbv.MBVName == mbvName)
                 {
@@ -422,14 +419,14 @@ namespace edLib.Services
                 else if (mbv.Active)
                 {
                     mbv.Active = false;
-                    theSheetView.BtbControl.tSection.IsEnabled = true;
-                    theSheetView.DocProps.IsMBVSelected = false;
+                    baseWindow.BtbControl.tSection.IsEnabled = true;
+                    baseWindow.DocProps.IsMBVSelected = false;
                 }
             }
             // Disabled after the loop, so a previously active view later in the list does not
             // enable it again.
             if (picked)
-                theSheetView.BtbControl.tSection.IsEnabled = false;
+                baseWindow.BtbControl.tSection.IsEnabled = false;
         }
 
         /// <summary>
