@@ -27,7 +27,7 @@ namespace edLib
         {
             get
             {
-                return _importRecentItemCommand ?? (_importRecentItemCommand = new RelayCommand(new Action<object>(ImportRecentItemCommandExecuted)));
+                return _importRecentItemCommand ?? (_importRecentItemCommand = new RelayCommand(ImportRecentItemCommandExecuted));
             }
         }
         private void ImportRecentItemCommandExecuted(object parameter)

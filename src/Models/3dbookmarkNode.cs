@@ -177,12 +177,12 @@ namespace edLib.Models
         {
             try
             {
-                IEdw.IEdw_StudyMgr mStudyMgr = mTheDoc.GetStudyMgr();
+                IEdw.IEdw_StudyMgr studyMgr = mTheDoc.GetStudyMgr();
                 List<long> nChildIDs = this.mChildIDs;
 
                 for (int i = 0; i < nChildIDs.Count; i++)
                 {
-                    IEdw.IEdw_Study iStudy = mStudyMgr.WrapID(nChildIDs[i]);
+                    IEdw.IEdw_Study iStudy = studyMgr.WrapID(nChildIDs[i]);
                     this.mSubNodes.Add(new StudyNode(iStudy, mTheDoc));
                 }
 
@@ -356,8 +356,8 @@ namespace edLib.Models
                         // Substring(5) drops the "3dvw_" prefix, so "3dvw_Front" becomes "Front".
                         // The config name is passed both as the associated active-config name and
                         // as the config name, so RootNodes filters on the view's own config.
-                        _3DViewsNode _3dviewlst = new _3DViewsNode(_3DviewName.Substring(5), view3dImage, i, edw3DViews, _3DViewsIsOrphaned, _3DviewConfigName, _3DviewConfigName);
-                        mRootNodes.Add(_3dviewlst);
+                        _3DViewsNode _3DviewNode = new _3DViewsNode(_3DviewName.Substring(5), view3dImage, i, edw3DViews, _3DViewsIsOrphaned, _3DviewConfigName, _3DviewConfigName);
+                        mRootNodes.Add(_3DviewNode);
                         DataItemsCount++;
                     }
                 }

@@ -68,7 +68,6 @@ namespace edLib.Models
                 mDecimalPlaces_SelectedIndex = edwMassProps.GetDecimalPlaces;
 
                 ListProperties = listProperties;
-                listProperties.ToList();
                 // Lines are joined with no separator, because Split removed every '\n'. Any '\r'
                 // left over from a "\r\n" ending is kept in the string.
                 listProperties.ToList().ForEach(item => { ListPropertiesString += item; });

@@ -64,7 +64,7 @@ namespace edLib.Models
                     // Drops the five-character prefix. For example, "nmvw_Front" as the fourth
                     // entry becomes a node named "Front" with Index 3.
                     var viewname = view3d.Substring(5);
-                    mRootNodes.Add(new NamedViewNode(viewname.ToString(), ViewsIndex));
+                    mRootNodes.Add(new NamedViewNode(viewname, ViewsIndex));
                     DataItemsCount++;
                 }
                 ViewsIndex++;
