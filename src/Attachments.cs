@@ -120,7 +120,7 @@ namespace edLib
             this.theDoc = doc;
             this.theView = view;
 
-            bool value = false;
+            bool hasAttachments = false;
             if (this.DictionaryForDataContext != null && this.DictionaryForDataContext.ContainsKey(this.theDoc))
             {
                 this.AttachmentsPanel.DataContext = this.DictionaryForDataContext[this.theDoc];
@@ -139,10 +139,10 @@ namespace edLib
             if (this.DictionaryForAttachmentsDoc != null && this.DictionaryForAttachmentsDoc.ContainsKey(this.theDoc))
             {
                 this.m_netAttachmentDoc = this.DictionaryForAttachmentsDoc[this.theDoc];
-                value = this.m_netAttachmentDoc.Count == 0 ? false : true;
+                hasAttachments = this.m_netAttachmentDoc.Count == 0 ? false : true;
             }
 
-            return value;
+            return hasAttachments;
         }
 
         private void RemoveDocument_Execute(Services.RemoveDocumentMsg RemoveDocumentMsg)
@@ -268,7 +268,7 @@ namespace edLib
             }
             this.ttExtract.IsChecked = false;
         }
-        private eTabItem IsAttachmentAlreadyViewed(string attachmentName)
+        private eTabItem IsAttachmentAlreadyViewed(string attachmentPath)
         {
             // attachment in same location as doc
             eTabItem retVal = null;
@@ -277,7 +277,7 @@ namespace edLib
                 foreach (eTabItem item in window.MainTabControl.GetItems())
                 {
                     if (item.mSceneWindow.Doc.AttachmentId != -1 &&
-                        item.mSceneWindow.Doc.FilenameAndPath().Contains(attachmentName) &&
+                        item.mSceneWindow.Doc.FilenameAndPath().Contains(attachmentPath) &&
                         item.mSceneWindow.Doc.GetParentDoc() == this.theDoc)
                     {
                         retVal = item;
@@ -577,8 +577,8 @@ namespace edLib
 
                 Image image = Utilities.ToWpfImage(m_attachmentDoc.GetPreviewImage(i));
 
-                AttachmentNode config = new AttachmentNode(i, name, type, image);
-                m_attachmentList.Add(config);
+                AttachmentNode attachmentNode = new AttachmentNode(i, name, type, image);
+                m_attachmentList.Add(attachmentNode);
             }
         }
 

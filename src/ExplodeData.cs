@@ -70,8 +70,7 @@ namespace edLib
 
             if (edwExplode.HasExplodes)
             {
-                 List<string> exp = edwExplode.Explodes;
-                foreach (string explode in exp)
+                foreach (string explode in edwExplode.Explodes)
                 {
                     rootNodes.Add(new ExplodeNode(explode,edwExplode));
                     // Each increment raises a DataItemsCount change while nodes are added, so

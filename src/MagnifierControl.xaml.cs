@@ -25,8 +25,6 @@ namespace edLib
             if (theDoc != null)
                 theDoc.GetMagnifierMgr().OnHoopsMagnifierPosChanged -= this.HoopsMagnifierPosChangedEvent;
             theDoc = Doc;
-            System.Windows.Point mousePos = Mouse.GetPosition(grid_1);
-            System.Windows.Point hostPos = Mouse.GetPosition(null);
             theDoc.GetMagnifierMgr().OnHoopsMagnifierPosChanged += new IEdw.IEdw_MagnifierMgr.HoopsMagnifierWindowPositionChangedDelegate(this.HoopsMagnifierPosChangedEvent);
         }
         private void HoopsMagnifierPosChangedEvent(long x, long y)
@@ -82,8 +80,6 @@ namespace edLib
         }
         private void Increase_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            System.Windows.Point mousepos = e.GetPosition(RootLayout);
-            System.Windows.Point transpos = e.GetPosition(null);
             IEdw.IEdw_MagnifierMgr theMgr = theDoc.GetMagnifierMgr();
             // While sectioning is active, the plus button sends the fixed value 100 and the minus
             // button sends 101. ScaleValue is left untouched in that mode.
@@ -122,7 +118,7 @@ namespace edLib
         /// Acts as a toggle. Clicking a radio button never unchecks it, so the second click clears
         /// IsChecked by hand.
         /// </summary>
-        private void tSectionYX_Click_1(object sender, RoutedEventArgs e)
+        private void Section_Click(object sender, RoutedEventArgs e)
         {
             IEdw.IEdw_MagnifierMgr theMgr = theDoc.GetMagnifierMgr();
             if (isSectionActive == false)

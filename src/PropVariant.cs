@@ -32,7 +32,7 @@ namespace edLib
         /// </summary>
         public bool IsNullOrEmpty
         {
-            get { return !(this.valueType != 0 && this.valueType != 1); }
+            get { return !(this.VarType != VarEnum.VT_EMPTY && this.VarType != VarEnum.VT_NULL); }
         }
 
         public string Value

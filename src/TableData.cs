@@ -14,7 +14,7 @@ namespace edLib
     // Private variables for the public properties
     private readonly ObservableCollection<TableNode> rootNodes;
     private int dataItemsCount;
-    private ObservableCollection<TableNode> curNode;  // Currently selected nodes.
+    private ObservableCollection<TableNode> selectedNodes;  // Currently selected nodes.
     #region Public Properties
     /// <summary>
     /// The top most nodes that we want to display in the title.
@@ -29,7 +29,7 @@ namespace edLib
     /// </summary>
     public ObservableCollection<TableNode> SelectedNodes
     {
-      get { return curNode; }
+      get { return selectedNodes; }
     }
 
     /// <summary>
@@ -65,7 +65,6 @@ namespace edLib
 
         if (edwTblMgr.HasTables == true)
         {
-          List<IEdw_Table> tables = edwTblMgr.Tables;
           TableNode tableNode = new TableNode(edwTblMgr, components);
           tableNode.PropertyChanged += tableNode_PropertyChanged;
           RootNodes.Add(tableNode);
@@ -76,7 +75,7 @@ namespace edLib
 
         // The selection collection is created only when a table manager exists; otherwise
         // SelectedNodes stays null.
-        curNode = new ObservableCollection<TableNode>();
+        selectedNodes = new ObservableCollection<TableNode>();
       }
     }
 
@@ -98,13 +97,13 @@ namespace edLib
           // repeatedly with overlapping IDs.
           if (tables.Contains(child.TableID) && !SelectedNodes.Contains(child))
           {
-            curNode.Add(child);
+            selectedNodes.Add(child);
           }
         }
       }
 
       // This returns the live selection collection, so callers see later additions and removals.
-      return curNode;
+      return selectedNodes;
     }
 
     public List<edLib.TableNode> FillUnSelectedNodesFromUnSelectedTableIDs(List<long> tables)
@@ -119,7 +118,7 @@ namespace edLib
             tableNodes.Add(child);
             // Removing a node that was not selected leaves the selection unchanged, but that node
             // is still included in the returned list.
-            curNode.Remove(child);
+            selectedNodes.Remove(child);
           }
         }
       }
@@ -129,15 +128,15 @@ namespace edLib
 
     public void PopulateSubNodes(TableNode nodeHolder)
     {
-      int i = nodeHolder.PopulateSubNodes();
+      int numAddedChildren = nodeHolder.PopulateSubNodes();
       // The node reports how many entries it added, e.g. a count of 1 plus 5 new children gives 6.
-      DataItemsCount += i;
+      DataItemsCount += numAddedChildren;
     }
 
     public void ClearSubNodes(TableNode nodeHolder)
     {
-      int i = nodeHolder.ClearSubNodes();
-      DataItemsCount -= i;
+      int numRemovedChildren = nodeHolder.ClearSubNodes();
+      DataItemsCount -= numRemovedChildren;
     }
 
     #region Events

@@ -125,7 +125,6 @@ namespace edLib
                 List<IEdw_Table> currTables = childTables;
                 for (int idx = 0; idx < currTables.Count; idx++)
                 {
-                    var tableName = currTables[idx].Name;
                     long tableId = currTables[idx].ID;
                     IEdw_Table cur_table = m_edwTblMgr.WrapTableID(tableId);
 

@@ -506,18 +506,18 @@ namespace edLib
             {
                 // The first list entry is used here, which is a built-in image and not the "None"
                 // entry, because "None" is appended after the built-ins.
-                ImageFile none = ((List<ImageFile>)cboSky.ItemsSource).FirstOrDefault();
-                if (none != null)
+                ImageFile first = ((List<ImageFile>)cboSky.ItemsSource).FirstOrDefault();
+                if (first != null)
                 {
-                    cboSky.SelectedItem = none;
+                    cboSky.SelectedItem = first;
                 }
             }
             if (cboFloor.ItemsSource != null)
             {
-                ImageFile none = ((List<ImageFile>)cboFloor.ItemsSource).FirstOrDefault();
-                if (none != null)
+                ImageFile first = ((List<ImageFile>)cboFloor.ItemsSource).FirstOrDefault();
+                if (first != null)
                 {
-                    cboFloor.SelectedItem = none;
+                    cboFloor.SelectedItem = first;
                 }
             }
         }

@@ -19,7 +19,7 @@ namespace edLib
         private IEdw_WeldBeadMgr edwWeldMgr;
         private readonly ObservableCollection<WeldBeadNode> rootNodes;
         private int dataItemsCount;
-        private ObservableCollection<WeldBeadNode> curNode;
+        private ObservableCollection<WeldBeadNode> selectedNodes;
         private readonly Components m_components;
 
         public WeldBeadData(IEdw_Doc doc, Components components)
@@ -49,7 +49,7 @@ namespace edLib
                 this.DataItemsCount++;
             }
 
-            this.curNode = new ObservableCollection<WeldBeadNode>();
+            this.selectedNodes = new ObservableCollection<WeldBeadNode>();
 
         }
 
@@ -59,7 +59,7 @@ namespace edLib
         }
         public ObservableCollection<WeldBeadNode> SelectedNodes
         {
-            get { return curNode; }
+            get { return selectedNodes; }
         }
 
         public int DataItemsCount
@@ -89,11 +89,11 @@ namespace edLib
                 {
                     if(WeldBeads.Contains(node.WeldBeadID) && !this.SelectedNodes.Contains(node))
                     {
-                        curNode.Add(node);
+                        selectedNodes.Add(node);
                     }
                 }
             }
-            return curNode;
+            return selectedNodes;
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace edLib
                     if (WeldBeads.Contains(node.WeldBeadID))
                     {
                         retNodes.Add(node);
-                        this.curNode.Remove(node);
+                        this.selectedNodes.Remove(node);
                     }
                 }
             }

@@ -38,7 +38,7 @@ namespace edLib
         }
 
         [DllImport("user32.dll")] private static extern IntPtr MonitorFromWindow(IntPtr iHwnd, int iFlag);
-        [DllImport("user32.dll")] private static extern bool GetMonitorInfo(IntPtr iHwnd, ref MONITORINFO info);
+        [DllImport("user32.dll")] private static extern bool GetMonitorInfo(IntPtr hMonitor, ref MONITORINFO info);
 
         public struct MonitorData
         {
